@@ -118,7 +118,7 @@ namespace CamBam.CAD
         }
 
         /// <summary>
-        ///     Draws a square of the given size in pixels around the point.
+        ///     Fills a square around the point that reaches size pixels from it on each side.
         /// </summary>
         public void DrawPoint(Point3F point, float size)
         {
