@@ -254,14 +254,17 @@ namespace Zoom
                 else
                 {
                     // If no selected item is an Entity, minimum and maximum keep their starting
-                    // extremes. Those values are then cast to float and passed to the zoom.
+                    // extremes, and the view is left as it was.
                     FindExtents(selectedObjects, ref minimum, ref maximum);
 
                     // Only X and Y are used for the zoom. The Z range is gathered but ignored.
                     var point1 = new PointF((float) minimum.X, (float) minimum.Y);
                     var point2 = new PointF((float) maximum.X, (float) maximum.Y);
 
-                    cambamInterface.ActiveView.ViewProjection.ZoomToFitScreenPoints(point1, point2);
+                    if (minimum.X <= maximum.X)
+                    {
+                        cambamInterface.ActiveView.ViewProjection.ZoomToFitScreenPoints(point1, point2);
+                    }
                 }
                 cambamInterface.ActiveView.RefreshView(true);
             }

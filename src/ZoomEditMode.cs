@@ -47,6 +47,7 @@ namespace Zoom
             if (e.Button == MouseButtons.Left)
             {
                 startPoint = SnapPoint(SnapTo, _ActiveView.ScreenToDrawing(e.Location));
+                endPoint = null;
                 _ActiveView.RefreshView(true);
                 return true;
             }

@@ -111,7 +111,7 @@ namespace Zoom.Tests
         }
 
         [Fact]
-        public void RectangleZoomFitsTheDragFromEitherCornerAndTheMiddleButtonCancels()
+        public void RectangleZoomFitsTheDragFromEitherCornerAndAClickOrTheMiddleButtonLeavesTheView()
         {
             var corner1 = new Point(120, 60);
             var corner2 = new Point(400, 230);
@@ -133,6 +133,8 @@ namespace Zoom.Tests
             ZoomItem.PerformClick();
             var mode = View.EditMode;
             mode.OnMouseMove(View, new MouseEventArgs(MouseButtons.None, 0, corner1.X, corner1.Y, 0));
+            mode.OnMouseDown(View, new MouseEventArgs(MouseButtons.Left, 1, corner1.X + 4, corner1.Y + 3, 0));
+            mode.OnMouseUp(View, new MouseEventArgs(MouseButtons.Left, 1, corner1.X + 4, corner1.Y + 3, 0));
             mode.OnMouseUp(View, new MouseEventArgs(MouseButtons.Middle, 1, corner1.X, corner1.Y, 0));
             Assert.Null(View.EditMode);
             Assert.Equal(before, View.ScreenToDrawing(Point.Empty));
