@@ -348,20 +348,20 @@ namespace Zoom
         /// <summary>
         ///     Transform a entity object.
         /// </summary>
-        /// <param name="polyline">Polyline to transform.</param>
-        /// <returns>Transformed polyline or same if no transformation required.</returns>
-        private static Entity TransformEntity(Entity polyline)
+        /// <param name="entity">Entity to transform.</param>
+        /// <returns>Transformed entity or same if no transformation required.</returns>
+        private static Entity TransformEntity(Entity entity)
         {
             // An entity with an identity transform is returned as is. Otherwise a clone has its
             // transform applied, so the entity in the drawing is left unchanged.
-            if (!polyline.Transform.IsIdentity())
+            if (!entity.Transform.IsIdentity())
             {
-                Entity transformedPolyline = polyline.Clone();
+                Entity transformedEntity = entity.Clone();
 
-                if (transformedPolyline.ApplyTransformation())
+                if (transformedEntity.ApplyTransformation())
                 {
                     // The transform is reset after being applied, so it is not counted twice.
-                    transformedPolyline.Transform = Matrix4x4F.Identity;
+                    transformedEntity.Transform = Matrix4x4F.Identity;
                 }
                 else
                 {
@@ -370,10 +370,10 @@ namespace Zoom
                     return null;
                 }
 
-                return transformedPolyline;
+                return transformedEntity;
             }
 
-            return polyline;
+            return entity;
         }
     }
 }
