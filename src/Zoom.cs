@@ -185,10 +185,10 @@ namespace Zoom
             {
                 if (topControl is ToolStripContainer)
                 {
-                    var topToolStrip = topControl as ToolStripContainer;
-                    if (topToolStrip != null)
+                    var toolStripContainer = topControl as ToolStripContainer;
+                    if (toolStripContainer != null)
                     {
-                        foreach (Control viewToolStrip in topToolStrip.TopToolStripPanel.Controls)
+                        foreach (Control viewToolStrip in toolStripContainer.TopToolStripPanel.Controls)
                         {
                             if (viewToolStrip is ViewToolStrip)
                             {
@@ -196,13 +196,13 @@ namespace Zoom
 
                                 // Each button uses the other item's icon, matching the menu items:
                                 // Zoom shows ZoomFitIcon and Zoom Fit shows ZoomIcon.
-                                ToolStripItem button1 = toolStrip.Items.Add(Resources.ZoomFitIcon);
-                                button1.Click += ZoomMenuItemClick;
-                                button1.ToolTipText = Resources.ZoomTip;
+                                ToolStripItem zoomButton = toolStrip.Items.Add(Resources.ZoomFitIcon);
+                                zoomButton.Click += ZoomMenuItemClick;
+                                zoomButton.ToolTipText = Resources.ZoomTip;
 
-                                ToolStripItem button2 = toolStrip.Items.Add(Resources.ZoomIcon);
-                                button2.Click += ZoomFitMenuItemClick;
-                                button2.ToolTipText = Resources.ZoomFitTip;
+                                ToolStripItem zoomFitButton = toolStrip.Items.Add(Resources.ZoomIcon);
+                                zoomFitButton.Click += ZoomFitMenuItemClick;
+                                zoomFitButton.ToolTipText = Resources.ZoomFitTip;
                                 break;
                             }
                         }
