@@ -129,46 +129,46 @@ namespace Zoom
         /// <summary>
         ///     Find the menu to insert the item into.
         /// </summary>
-        /// <param name="menuPositon">One of the menu positons values.</param>
+        /// <param name="menuPosition">One of the menu positions values.</param>
         /// <returns>The requested menu or null is the position menu is not found.</returns>
-        private static ToolStripMenuItem FindMenu(MenuPositions menuPositon)
+        private static ToolStripMenuItem FindMenu(MenuPositions menuPosition)
         {
-            ToolStripMenuItem returnOjbect;
-            switch (menuPositon)
+            ToolStripMenuItem returnObject;
+            switch (menuPosition)
             {
                 case MenuPositions.Draw:
-                    returnOjbect = cambamInterface.Menus.mnuDraw;
+                    returnObject = cambamInterface.Menus.mnuDraw;
                     break;
                 case MenuPositions.Edit:
-                    returnOjbect = cambamInterface.Menus.mnuEdit;
+                    returnObject = cambamInterface.Menus.mnuEdit;
                     break;
                 case MenuPositions.File:
-                    returnOjbect = cambamInterface.Menus.mnuFile;
+                    returnObject = cambamInterface.Menus.mnuFile;
                     break;
                 case MenuPositions.Help:
-                    returnOjbect = cambamInterface.Menus.mnuHelp;
+                    returnObject = cambamInterface.Menus.mnuHelp;
                     break;
                 case MenuPositions.Machining:
-                    returnOjbect = cambamInterface.Menus.mnuMachining;
+                    returnObject = cambamInterface.Menus.mnuMachining;
                     break;
                 case MenuPositions.Plugins:
-                    returnOjbect = cambamInterface.Menus.mnuPlugins;
+                    returnObject = cambamInterface.Menus.mnuPlugins;
                     break;
                 case MenuPositions.Script:
-                    returnOjbect = cambamInterface.Menus.mnuScript;
+                    returnObject = cambamInterface.Menus.mnuScript;
                     break;
                 case MenuPositions.Tools:
-                    returnOjbect = cambamInterface.Menus.mnuTools;
+                    returnObject = cambamInterface.Menus.mnuTools;
                     break;
                 case MenuPositions.View:
-                    returnOjbect = cambamInterface.Menus.mnuView;
+                    returnObject = cambamInterface.Menus.mnuView;
                     break;
                 // Any value not listed, including None, falls back to the Draw menu.
                 default:
-                    returnOjbect = cambamInterface.Menus.mnuDraw;
+                    returnObject = cambamInterface.Menus.mnuDraw;
                     break;
             }
-            return returnOjbect;
+            return returnObject;
         }
 
         /// <summary>
